@@ -1,0 +1,126 @@
+using System;
+using System.Collections.Generic;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media.Animation;
+using System.Windows.Media.Imaging;
+using System.Windows.Threading;
+
+namespace DalveVan.UI.Controls
+{
+    public partial class SlideShow : UserControl
+    {
+        private TimeSpan _duration = TimeSpan.FromSeconds(10);
+
+        private DispatcherTimer _timer;
+        private Storyboard _fadeIn;
+        private Storyboard _fadeOut;
+
+        private IEnumerator<string> _images;
+
+        public TimeSpan Duration
+        {
+            get { return _duration; }
+            set
+            {
+                _duration = value;
+                _timer.Interval = _duration;
+            }
+        }
+
+        public IEnumerator<string> Images
+        {
+            get { return _images; }
+            set
+            {
+                _images = value;
+
+                _fadeOut.Begin();
+
+                if (_images == null)
+                {
+                    ImageSlide.Source = null;
+                    _timer.Stop();
+                }
+                else
+                {
+                    this.TimerSlideShow_Tick(null, EventArgs.Empty);
+                    _timer.Start();
+                }
+            }
+        }
+
+        public SlideShow()
+        {
+            InitializeComponent();
+
+            _fadeIn = FindResource("FadeIn") as Storyboard;
+            _fadeOut = FindResource("FadeOut") as Storyboard;
+            _fadeOut.Completed += _fadeOut_Completed;
+
+            _timer = new DispatcherTimer();
+            _timer.Interval = _duration;
+            _timer.Tick += TimerSlideShow_Tick;
+        }
+
+        void _fadeOut_Completed(object sender, EventArgs e)
+        {
+            if (_images == null || _images.Current == null) return;
+
+            string uri = _images.Current;
+            if (uri == null) return;
+
+            BitmapImage bi = new BitmapImage();
+            bi.DownloadCompleted += bi_DownloadCompleted;
+            bi.BeginInit();
+            bi.UriSource = new Uri(uri);
+            bi.EndInit();
+        }
+
+        private void TimerSlideShow_Tick(object sender, EventArgs e)
+        {
+            if (!_images.MoveNext())
+            {
+                _images.Reset();
+            }
+            _fadeOut.Begin();
+        }
+
+        private void bi_DownloadCompleted(object sender, EventArgs e)
+        {
+            BitmapImage bi = sender as BitmapImage;
+            bi.DownloadCompleted -= bi_DownloadCompleted;
+
+            if (bi != null)
+            {
+                ImageSlide.Source = bi;
+
+                double diference = this.ActualHeight - bi.Height * this.ActualWidth / bi.Width;
+                if (diference < 0)
+                {
+                    ThicknessAnimation ta = new ThicknessAnimation();
+                    ta.DecelerationRatio = 0.8;
+                    ta.From = new Thickness(0);
+                    ta.To = new Thickness(0, 0, 0, diference);
+                    ta.Duration = new Duration(_duration);
+
+                    ImageSlide.BeginAnimation(FrameworkElement.MarginProperty, ta);
+                }
+
+                _fadeIn.Begin();
+            }
+        }
+
+        private void da_Completed(object sender, EventArgs e)
+        {
+            (sender as AnimationClock).Completed -= da_Completed;
+
+            if (!_images.MoveNext())
+            {
+                _images.Reset();
+            }
+
+            _fadeOut.Begin();
+        }
+    }
+}
