@@ -290,9 +290,7 @@ namespace DalveVan.UI.Model
         /// <returns></returns>
         public static long GetMiniTime(double seconds)
         {
-            // The cast applies before multiplying, so fractions are dropped: 2.7 s gives 2000, not
-            // 2700.
-            return (long)seconds * 1000;
+            return (long)(seconds * 1000);
         }
 
         /// <summary>

@@ -1,6 +1,6 @@
 using GalaSoft.MvvmLight.Ioc;
-using Microsoft.Practices.ServiceLocation;
-using ServiceLocator = Microsoft.Practices.ServiceLocation.ServiceLocator;
+using CommonServiceLocator;
+using ServiceLocator = CommonServiceLocator.ServiceLocator;
 
 namespace DalveVan.UI.ViewModel
 {

@@ -1,4 +1,7 @@
 using System;
+using System.Configuration;
+using System.IO;
+using System.Net;
 using System.Text;
 using System.Windows;
 using DalveVan.UI.Common.Player;
@@ -6,6 +9,7 @@ using DalveVan.UI.Common.Music;
 using DalveVan.UI.Common.Utils;
 using DalveVan.UI.Common.Helpers;
 using DalveVan.UI.Common.User;
+using DalveVan.UI.Properties;
 using GalaSoft.MvvmLight.Messaging;
 
 namespace DalveVan.UI.Common.Api
@@ -40,6 +44,12 @@ namespace DalveVan.UI.Common.Api
 
         public ConnectionService()
         {
+            // App.config 中的 ConnectionService.ApiURLS 指定接口服务器时，替换下面的默认地址
+            string apiUrl = ConfigurationManager.AppSettings["ConnectionService.ApiURLS"];
+            if (!string.IsNullOrEmpty(apiUrl))
+            {
+                ApiURLS = apiUrl;
+            }
         }
         public string tempUrl = "http://www.music-terminal.example/";
         public String ApiURL = "http://www.music-terminal.example/";
@@ -72,7 +82,7 @@ namespace DalveVan.UI.Common.Api
             para["planScheId"] = planScheId;
 
             string signature =
-                 DalveVan.UI.Common.Utils.ConnectionBase.GetInstance().Post(ApiURLS + "/mobinf/terminalAction!getPlanScheMusicList.do? " + para.ToString(), System.Text.Encoding.UTF8.GetBytes(DateTime.Now.ToString("yyyyMMddHHmmssfff")));
+                 DalveVan.UI.Common.Utils.ConnectionBase.GetInstance().Post(ApiURLS + "/mobinf/terminalAction!getPlanScheMusicList.do?" + para.ToString(), System.Text.Encoding.UTF8.GetBytes(DateTime.Now.ToString("yyyyMMddHHmmssfff")));
             CurrentSongInfo currentSongInfo = DalveVan.UI.Common.Helpers.JsonHelper.FromJson<CurrentSongInfo>(signature);
             if (currentSongInfo.result == 0)
             {
@@ -433,5 +443,138 @@ namespace DalveVan.UI.Common.Api
                 SoftErrorInfo planInfoResult = JsonHelper.FromJson<SoftErrorInfo>(ret);           
                 int result = planInfoResult.result;
         }
+
+        /**
+         * 发送版本号
+         */
+        public bool SendVersionToServer()
+        {
+            string szID = Settings.Default.TerminalId;
+            if (string.IsNullOrEmpty(szID))
+                return false;
+
+            Parameters para = new Parameters(false);
+            para["id"] = szID;
+            para["softVersion"] = SystemConfig.GetVersion().Replace(".", "");
+
+            // 与 SendPlayingSondPos 相同：有应答即为 true
+            return ConnectionBase.GetInstance().Post(ApiURLS + "mobinf/terminalAction!updateTerminal.do?" + para.ToString(),
+                    System.Text.Encoding.UTF8.GetBytes(DateTime.Now.ToString("yyyyMMddHHmmssfff"))) != null;
+        }
+
+        /**
+         * 下载当前播放计划中第 nOrder 首歌（从0开始）到歌曲目录
+         */
+        public bool DownloadMp3ByOrder(int nOrder)
+        {
+            getPlanMusicListResult playingList = SettingsInfo.ItemsAppPara.CurrentPlayingList;
+            if (playingList == null || playingList.info == null || playingList.info.musicList == null
+                || nOrder < 0 || nOrder >= playingList.info.musicList.Count)
+                return false;
+
+            string url = playingList.info.musicList[nOrder].url;
+            string fileName = GetNameNoPathByFullName(url);
+            if (IsExistFile(fileName))
+                return true;
+
+            string path = Path.Combine(GetSongFolder(), fileName);
+            string tempPath = path + ".download";
+            try
+            {
+                Directory.CreateDirectory(GetSongFolder());
+                using (WebClient client = new WebClient())
+                {
+                    client.DownloadFile(url, tempPath);
+                }
+                File.Move(tempPath, path);
+                return true;
+            }
+            catch (Exception)
+            {
+                File.Delete(tempPath);
+                return false;
+            }
+        }
+
+        /**
+         * 去掉路径（\ 或 /）后的文件名，带扩展名
+         */
+        public string GetNameNoPathByFullName(string szPathFileName)
+        {
+            return szPathFileName.Substring(Math.Max(szPathFileName.LastIndexOf('\\'), szPathFileName.LastIndexOf('/')) + 1);
+        }
+
+        /**
+         * 歌曲目录中是否已有该文件
+         */
+        public bool IsExistFile(string pszFileName)
+        {
+            return File.Exists(Path.Combine(GetSongFolder(), pszFileName));
+        }
+
+        /**
+         * 歌曲目录：设置了 SaveSongsPath 时用它，否则用默认下载目录
+         */
+        private string GetSongFolder()
+        {
+            return string.IsNullOrWhiteSpace(SystemConfig.SaveSongsPath) ? SettingsInfo.ItemsAppPara.DownLoadUrl : SystemConfig.SaveSongsPath;
+        }
+
+        #region 读 read json 文件函数 *******************************************************
+        /**
+         * 读回保存的播放列表，通知界面加载
+         */
+        public bool GetSoundNameFromJSON()
+        {
+            ApplicationParameter saved = CommonTools.ReadAppPara();
+            if (saved == null || saved.CurrentPlayingList == null)
+                return false;
+
+            SettingsInfo.ItemsAppPara.CurrentPlayingList = saved.CurrentPlayingList;
+            Messenger.Default.Send<string>("", "LoadDataCommand");
+            return true;
+        }
+
+        /**
+         * 读回保存的推送状态和计划信息
+         */
+        public bool GetPlayStatusFromJSON()
+        {
+            ApplicationParameter saved = CommonTools.ReadAppPara();
+            if (saved == null)
+                return false;
+
+            SettingsInfo.ItemsAppPara.pushStatus = saved.pushStatus;
+            SettingsInfo.ItemsAppPara.PlanId = saved.PlanId;
+            SettingsInfo.ItemsAppPara.planTime = saved.planTime;
+            SettingsInfo.ItemsAppPara.lastMusicUpdate = saved.lastMusicUpdate;
+            return true;
+        }
+
+        /**
+         * 读回保存的播放位置，没有时为0
+         */
+        public int GetPlayingSondPosByJSON()
+        {
+            ApplicationParameter saved = CommonTools.ReadAppPara();
+            int playingPos;
+            return saved != null && int.TryParse(saved.playingPos, out playingPos) ? playingPos : 0;
+        }
+
+        /**
+         * 读回保存的终端ID
+         */
+        public bool GetJSON_RegeditID()
+        {
+            ApplicationParameter saved = CommonTools.ReadAppPara();
+            if (saved == null || string.IsNullOrEmpty(saved.TerminalId))
+                return false;
+
+            SettingsInfo.ItemsAppPara.TerminalId = saved.TerminalId;
+            Settings.Default.TerminalId = saved.TerminalId;
+            SystemConfig.TerminalId = saved.TerminalId;
+            return true;
+        }
+        #endregion
     }
 }
