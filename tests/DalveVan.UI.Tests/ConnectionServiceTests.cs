@@ -67,7 +67,7 @@ namespace DalveVan.UI.Tests
         }
 
         [Fact]
-        public void HeartbeatLeavesPositionVolumeAndNetStateOnTheServer()
+        public void HeartbeatAndVersionAreLeftOnTheServer()
         {
             SystemConfig.playingPos = 4;
             SystemConfig.Volume = 0.5;
@@ -81,6 +81,19 @@ namespace DalveVan.UI.Tests
 
             Assert.False(_service.SendPlayingSondPos("", 0, 0));
             Assert.Equal(0, _service.GetPlayingSondPos(""));
+
+            string terminalId = Settings.Default.TerminalId;
+            Settings.Default.TerminalId = _fixture.TerminalId;
+            terminal.SoftVersion = null;
+            try
+            {
+                Assert.True(_service.SendVersionToServer());
+                Assert.Equal(SystemConfig.GetVersion().Replace(".", ""), terminal.SoftVersion);
+            }
+            finally
+            {
+                Settings.Default.TerminalId = terminalId;
+            }
         }
 
         [Fact]
