@@ -117,6 +117,7 @@ namespace DalveVan.UI
             {
                 _mutex.ReleaseMutex();
             }
+            Settings.Default.Save();
             base.OnExit(e);
         }
     }

@@ -138,6 +138,7 @@ namespace DalveVan.UI.ViewModel
                     if (_isPlanChange)
                     {
                         Messenger.Default.Send<bool>(true, ViewModelMessages.IsPlanChangeCommand);
+                        _isPlanChange = false;
                     }
                     else
                     {
@@ -160,6 +161,7 @@ namespace DalveVan.UI.ViewModel
             Application.Current.Dispatcher.BeginInvoke(new Action(() =>
             {
                 ReplaceMediaList(SettingsInfo.ItemsAppPara.CurrentPushPlayingList.info.musicList);
+                SystemConfig.IsLocalData = false;
                 SystemConfig.DownInfo = 1;
                 Messenger.Default.Send<string>("", ViewModelMessages.StartPlayCommand);
             }));

@@ -321,13 +321,13 @@ namespace DalveVan.UI.Views
 
         private void SliderSeek_ValueChanged(object sender, RoutedPropertyChangedEventArgs<Double> e)
         {
+            if (e.NewValue >= 1)
+            {
+                SettingsInfo.ItemsAppPara.playSeek = AudioEngine.GetMiniTime(e.NewValue).ToString();
+            }
             if (_normalPosition)
             {
                 TextPosition.Text = AudioEngine.GetTime(e.NewValue);
-                if (e.NewValue >= 1)
-                {
-                    SettingsInfo.ItemsAppPara.playSeek = AudioEngine.GetMiniTime(e.NewValue).ToString();
-                }
 
             }
             else

@@ -97,6 +97,24 @@ namespace DalveVan.UI.Tests
         }
 
         [Fact]
+        public void FailedBindingGivesTheServersCodeAndKeepsTheStoredTerminal()
+        {
+            string terminalId = Settings.Default.TerminalId;
+            Settings.Default.TerminalId = _fixture.TerminalId;
+            try
+            {
+                Assert.Equal(-2, _service.RegeditPlayShop("127.0.0.1", "PC-2", "shop", ""));
+                Assert.Equal(2, _service.RegeditPlayShop("127.0.0.1", "PC-2", "shop", "UNKNOWN"));
+                Assert.Equal(3, _service.RegeditPlayShop("127.0.0.1", "PC-2", "shop", ServerFixture.ActivationCode));
+                Assert.Equal(_fixture.TerminalId, Settings.Default.TerminalId);
+            }
+            finally
+            {
+                Settings.Default.TerminalId = terminalId;
+            }
+        }
+
+        [Fact]
         public void PushedSongsArriveOnce()
         {
             string pushed = Path.Combine(_fixture.MusicFolder, "push", "pushed-" + Guid.NewGuid().ToString("N") + ".wav");
