@@ -79,7 +79,6 @@ namespace Un4seen.Bass
         private sealed class Channel
         {
             public TAG_INFO Tags;
-            public float Volume = 1;
             public double Offset;
             public readonly Stopwatch Clock = new Stopwatch();
             public Timer EndTimer;
@@ -181,16 +180,10 @@ namespace Un4seen.Bass
             }
         }
 
+        /// <summary>There is no sound to set the volume of: true for a known stream.</summary>
         public static bool BASS_ChannelSetAttribute(int handle, BASSAttribute attrib, float value)
         {
-            lock (Locker)
-            {
-                Channel channel;
-                if (!Channels.TryGetValue(handle, out channel))
-                    return false;
-                channel.Volume = value;
-                return true;
-            }
+            return GetTags(handle) != null;
         }
 
         public static bool BASS_ChannelPlay(int handle, bool restart)
