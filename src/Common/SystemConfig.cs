@@ -257,7 +257,7 @@ namespace DalveVan.UI.Common
                 ShopName = info.ShopName.Replace(".", "").Trim();
                 ActiveCode = info.ActiveCode.Replace(".", "").Trim();
                 PcCodeNum = info.pcCodeNum.Replace(".", "").Trim();
-                SaveSongsPath = info.SaveSongsPath.Replace(".", "").Trim();
+                SaveSongsPath = info.SaveSongsPath.Trim();
             }
             catch (Exception ex)
             {

@@ -61,6 +61,9 @@ namespace DalveVan.UI.Controls
             _timer = new DispatcherTimer();
             _timer.Interval = _duration;
             _timer.Tick += TimerSlideShow_Tick;
+            // 卸载时停止计时器，重新加载时继续
+            Unloaded += (s, e) => _timer.Stop();
+            Loaded += (s, e) => { if (_images != null) _timer.Start(); };
         }
 
         void _fadeOut_Completed(object sender, EventArgs e)
@@ -75,6 +78,8 @@ namespace DalveVan.UI.Controls
             bi.BeginInit();
             bi.UriSource = new Uri(uri);
             bi.EndInit();
+            // 本地文件不经下载，EndInit 时已加载完，不会触发 DownloadCompleted
+            if (!bi.IsDownloading) bi_DownloadCompleted(bi, EventArgs.Empty);
         }
 
         private void TimerSlideShow_Tick(object sender, EventArgs e)
@@ -82,6 +87,7 @@ namespace DalveVan.UI.Controls
             if (!_images.MoveNext())
             {
                 _images.Reset();
+                _images.MoveNext();
             }
             _fadeOut.Begin();
         }
@@ -106,6 +112,11 @@ namespace DalveVan.UI.Controls
 
                     ImageSlide.BeginAnimation(FrameworkElement.MarginProperty, ta);
                 }
+                else
+                {
+                    // 清除上一张图片保持的边距动画
+                    ImageSlide.BeginAnimation(FrameworkElement.MarginProperty, null);
+                }
 
                 _fadeIn.Begin();
             }
@@ -118,6 +129,7 @@ namespace DalveVan.UI.Controls
             if (!_images.MoveNext())
             {
                 _images.Reset();
+                _images.MoveNext();
             }
 
             _fadeOut.Begin();

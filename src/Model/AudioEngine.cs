@@ -109,14 +109,14 @@ namespace DalveVan.UI.Model
             var appKey = Un4seen.Bass.Utils.Is64Bit ? "Bass.LibraryPathX64" : "Bass.LibraryPathX86";
             Bass.LoadMe(System.IO.Path.Combine(pluginDir, ConfigurationManager.AppSettings[appKey]));
 
-            // Plugins load only if the default device initialises at 44100 Hz; the plugin paths
-            // are relative to the working directory, not pluginDir.
+            // Plugins load only if the default device initialises at 44100 Hz; the plugins are
+            // in the same subfolder of pluginDir as the native library.
             if (Bass.BASS_Init(-1, 44100, BASSInit.BASS_DEFAULT, handle))
             {
                 //插件路径
-                string wmaPlugInPath = Path.Combine(ConfigurationManager.AppSettings[appKey], "basswma.dll");
+                string wmaPlugInPath = Path.Combine(pluginDir, ConfigurationManager.AppSettings[appKey], "basswma.dll");
                 _wmaPlugIn = Bass.BASS_PluginLoad(wmaPlugInPath);
-                string flacPlugInPath = Path.Combine(ConfigurationManager.AppSettings[appKey], "bassflac.dll");
+                string flacPlugInPath = Path.Combine(pluginDir, ConfigurationManager.AppSettings[appKey], "bassflac.dll");
                 _flacPlugIn = Bass.BASS_PluginLoad(flacPlugInPath);
             };
 
@@ -217,6 +217,8 @@ namespace DalveVan.UI.Model
             // Runs on a BASS thread when the stream ends; handlers of MediaEnded must marshal to
             // the UI themselves.
             Bass.BASS_StreamFree(_stream);
+            // The stream is gone: stop reporting its position until Play starts the next one.
+            _timer.Stop();
             if (MediaEnded != null) MediaEnded(null, EventArgs.Empty);
         }
 
@@ -312,6 +314,17 @@ namespace DalveVan.UI.Model
         }
 
         /// <summary>
+        /// 扩展名前的点的位置；路径最后一段没有点（没有扩展名）时为路径长度
+        /// </summary>
+        /// <param name="path"></param>
+        /// <returns></returns>
+        public static int GetExtensionDotIndex(string path)
+        {
+            int dot = path.LastIndexOf(".");
+            return dot > path.LastIndexOf("\\") && dot > path.LastIndexOf("/") ? dot : path.Length;
+        }
+
+        /// <summary>
         /// 获取歌曲的标签
         /// </summary>
         /// <param name="path"></param>
@@ -325,15 +338,15 @@ namespace DalveVan.UI.Model
             string _exeName = "";
             if (path.Contains("\\"))
             {
-                _title = path.Substring(path.LastIndexOf("\\") + 1, path.LastIndexOf(".") - path.LastIndexOf("\\") - 1);
-                _exeName = path.Substring(path.LastIndexOf(".") + 1, path.Length - path.LastIndexOf(".") - 1);
+                _title = path.Substring(path.LastIndexOf("\\") + 1, GetExtensionDotIndex(path) - path.LastIndexOf("\\") - 1);
+                _exeName = path.Substring(Math.Min(GetExtensionDotIndex(path) + 1, path.Length));
             }
             else
             {
-                _title = path.Substring(path.LastIndexOf("/") + 1, path.LastIndexOf(".") - path.LastIndexOf("/") - 1);
-                _exeName = path.Substring(path.LastIndexOf(".") + 1, path.Length - path.LastIndexOf(".") - 1);
+                _title = path.Substring(path.LastIndexOf("/") + 1, GetExtensionDotIndex(path) - path.LastIndexOf("/") - 1);
+                _exeName = path.Substring(Math.Min(GetExtensionDotIndex(path) + 1, path.Length));
             }
-            string _tempName = _title + "." + _exeName;
+            string _tempName = _exeName == "" ? _title : _title + "." + _exeName;
             path = System.IO.Path.Combine(savePath, _tempName);
             return BassTags.BASS_TAG_GetFromFile(path);
         }
@@ -355,15 +368,15 @@ namespace DalveVan.UI.Model
             string _exeName = "";
             if (path.Contains("\\"))
             {
-                _title = path.Substring(path.LastIndexOf("\\") + 1, path.LastIndexOf(".") - path.LastIndexOf("\\") - 1);
-                _exeName = path.Substring(path.LastIndexOf(".") + 1, path.Length - path.LastIndexOf(".") - 1);
+                _title = path.Substring(path.LastIndexOf("\\") + 1, GetExtensionDotIndex(path) - path.LastIndexOf("\\") - 1);
+                _exeName = path.Substring(Math.Min(GetExtensionDotIndex(path) + 1, path.Length));
             }
             else
             {
-                _title = path.Substring(path.LastIndexOf("/") + 1, path.LastIndexOf(".") - path.LastIndexOf("/") - 1);
-                _exeName = path.Substring(path.LastIndexOf(".") + 1, path.Length - path.LastIndexOf(".") - 1);
+                _title = path.Substring(path.LastIndexOf("/") + 1, GetExtensionDotIndex(path) - path.LastIndexOf("/") - 1);
+                _exeName = path.Substring(Math.Min(GetExtensionDotIndex(path) + 1, path.Length));
             }
-            string _tempName = _title + "." + _exeName;
+            string _tempName = _exeName == "" ? _title : _title + "." + _exeName;
             path = System.IO.Path.Combine(savePath, _tempName);
             TAG_INFO tagInfo = GetTags(path);
             PlayInfo info = new PlayInfo();
@@ -376,11 +389,11 @@ namespace DalveVan.UI.Model
                 string _titlexe = "";
                 if (path.Contains("\\"))
                 {
-                    _titlexe = path.Substring(path.LastIndexOf("\\") + 1, path.LastIndexOf(".") - path.LastIndexOf("\\") - 1);
+                    _titlexe = path.Substring(path.LastIndexOf("\\") + 1, GetExtensionDotIndex(path) - path.LastIndexOf("\\") - 1);
                 }
                 else
                 {
-                    _titlexe = path.Substring(path.LastIndexOf("/") + 1, path.LastIndexOf(".") - path.LastIndexOf("/") - 1);
+                    _titlexe = path.Substring(path.LastIndexOf("/") + 1, GetExtensionDotIndex(path) - path.LastIndexOf("/") - 1);
                 }
                 info.Title = _titlexe;
             }
@@ -412,11 +425,11 @@ namespace DalveVan.UI.Model
                 string _title = "";
                 if (path.Contains("\\"))
                 {
-                    _title = path.Substring(path.LastIndexOf("\\") + 1, path.LastIndexOf(".") - path.LastIndexOf("\\") - 1);
+                    _title = path.Substring(path.LastIndexOf("\\") + 1, GetExtensionDotIndex(path) - path.LastIndexOf("\\") - 1);
                 }
                 else
                 {
-                    _title = path.Substring(path.LastIndexOf("/") + 1, path.LastIndexOf(".") - path.LastIndexOf("/") - 1);
+                    _title = path.Substring(path.LastIndexOf("/") + 1, GetExtensionDotIndex(path) - path.LastIndexOf("/") - 1);
                 }
                 item.Title = _title;
             }
@@ -452,11 +465,11 @@ namespace DalveVan.UI.Model
                 string _title = "";
                 if (path.Contains("\\"))
                 {
-                    _title = path.Substring(path.LastIndexOf("\\") + 1, path.LastIndexOf(".") - path.LastIndexOf("\\") - 1);
+                    _title = path.Substring(path.LastIndexOf("\\") + 1, GetExtensionDotIndex(path) - path.LastIndexOf("\\") - 1);
                 }
                 else
                 {
-                    _title = path.Substring(path.LastIndexOf("/") + 1, path.LastIndexOf(".") - path.LastIndexOf("/") - 1);
+                    _title = path.Substring(path.LastIndexOf("/") + 1, GetExtensionDotIndex(path) - path.LastIndexOf("/") - 1);
                 }
                 item.Title = _title;
             }

@@ -16,8 +16,8 @@ namespace DalveVan.UI.Model
         {
             try
             {
-                // Artist is inserted without URL encoding.
-                var doc = new XPathDocument(string.Format("http://ws.audioscrobbler.com/2.0/?method=artist.getimages&artist={0}&api_key=YOUR_LASTFM_API_KEY", Artist));
+                // Artist is URL-encoded, so characters such as & + # / stay part of the name.
+                var doc = new XPathDocument(string.Format("http://ws.audioscrobbler.com/2.0/?method=artist.getimages&artist={0}&api_key=YOUR_LASTFM_API_KEY", System.Net.WebUtility.UrlEncode(Artist)));
                 var nav = doc.CreateNavigator();
                 // Only "original" size image URLs are kept, and only when the response status is
                 // ok.

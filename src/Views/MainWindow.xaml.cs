@@ -49,6 +49,10 @@ namespace DalveVan.UI.Views
         private bool IsPlanChange;
         private long checkDownLoadNum;
         private bool IsHandUpdte;
+        /// <summary>
+        /// 本次添加文件夹是否已清空播放列表
+        /// </summary>
+        private bool _isFolderListCleared;
 
         public MainWindow(Boolean _IsLogin)
         {
@@ -168,7 +172,7 @@ namespace DalveVan.UI.Views
             {
                 try
                 {
-                    if (songIndex > 0 && songIndex <= MediaList.Items.Count && MediaList.Items.Count > 0)
+                    if (songIndex > 0 && songIndex < MediaList.Items.Count && MediaList.Items.Count > 0)
                     {
 
                         Load(MediaList.Items[songIndex]);
@@ -538,15 +542,15 @@ namespace DalveVan.UI.Views
                     string extension = "";
                     if (path.Contains("\\"))
                     {
-                        songName = path.Substring(path.LastIndexOf("\\") + 1, path.LastIndexOf(".") - path.LastIndexOf("\\") - 1);
-                        extension = path.Substring(path.LastIndexOf(".") + 1, path.Length - path.LastIndexOf(".") - 1);
+                        songName = path.Substring(path.LastIndexOf("\\") + 1, AudioEngine.GetExtensionDotIndex(path) - path.LastIndexOf("\\") - 1);
+                        extension = path.Substring(Math.Min(AudioEngine.GetExtensionDotIndex(path) + 1, path.Length));
                     }
                     else
                     {
-                        songName = path.Substring(path.LastIndexOf("/") + 1, path.LastIndexOf(".") - path.LastIndexOf("/") - 1);
-                        extension = path.Substring(path.LastIndexOf(".") + 1, path.Length - path.LastIndexOf(".") - 1);
+                        songName = path.Substring(path.LastIndexOf("/") + 1, AudioEngine.GetExtensionDotIndex(path) - path.LastIndexOf("/") - 1);
+                        extension = path.Substring(Math.Min(AudioEngine.GetExtensionDotIndex(path) + 1, path.Length));
                     }
-                    var hh = songName + "." + extension;
+                    var hh = extension == "" ? songName : songName + "." + extension;
                     var dd = System.IO.Path.Combine(saveSongsPath, hh);
                     if (File.Exists(dd))
                     {
@@ -733,7 +737,10 @@ namespace DalveVan.UI.Views
 
         private void AddFolder(string dir)
         {
+            _isFolderListCleared = false;
             ScanFolder(dir);
+            // 排在所有子文件夹的歌曲加入之后再开始播放
+            Dispatcher.BeginInvoke(new Action(() => StartToPlay("")));
 
         }
 
@@ -743,8 +750,9 @@ namespace DalveVan.UI.Views
             {
                 string[] subdirEntries = System.IO.Directory.GetFiles(dir);
                  
-                    if (subdirEntries.Count() >0 && MediaList.Items.Count > 0)
+                    if (subdirEntries.Count() >0 && !_isFolderListCleared)
                     {
+                        _isFolderListCleared = true;
                         Application.Current.Dispatcher.BeginInvoke(new Action(() =>
                         {
                             MediaList.Items.Clear();
@@ -772,7 +780,6 @@ namespace DalveVan.UI.Views
                 {
                     ScanFolder(sub);
                 }
-                StartToPlay("");
             }
             catch (Exception)
             {

@@ -157,7 +157,7 @@ namespace DalveVan.UI.ViewsModel
                                
                                  //用户在此登录
                                  result = ConnectionService.GetInstance().RegeditPlayShop(thisIp, UUID, ShopName, ActiveCode.Trim());
-                                 SettingsInfo._itemsUser.IsNewUser = true;
+                                 SettingsInfo._itemsUser.IsNewUser = IsCheck_NewUser;
                                  SettingsInfo._itemsUser.UUID = UUID;
                                  SettingsInfo._itemsUser.LocalIp = thisIp;
                                  Application.Current.Dispatcher.BeginInvoke(new Action(() =>

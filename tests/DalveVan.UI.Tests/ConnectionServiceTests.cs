@@ -63,7 +63,10 @@ namespace DalveVan.UI.Tests
                 File.Delete(song);
             }
 
-            Assert.Null(new ConnectionService { ApiURLS = ServerFixture.DeadUrl() }.GetPlayStatus(_fixture.TerminalId));
+            var dead = new ConnectionService { ApiURLS = ServerFixture.DeadUrl() };
+            Assert.Null(dead.GetPlayStatus(_fixture.TerminalId));
+            dead.GetTerminalDayPlan(_fixture.TerminalId);
+            dead.GetDayPlanListDetail("1");
         }
 
         [Fact]
@@ -126,6 +129,7 @@ namespace DalveVan.UI.Tests
             Assert.Equal(new[] { "LoadPushDataCommand" }, _messages);
 
             _service.getPushMusicList(_fixture.TerminalId, "1");
+            new ConnectionService { ApiURLS = ServerFixture.DeadUrl() }.getPushMusicList(_fixture.TerminalId, "1");
             Assert.Single(_messages);
         }
 
@@ -138,6 +142,7 @@ namespace DalveVan.UI.Tests
             Assert.Equal(new[] { _fixture.TerminalId, "pc未知", "出错了" }, new[] { error.TerminalId, error.SoftCode, error.ErrorMsg });
 
             _service.postAddSoftError("", "shop", "no id");
+            new ConnectionService { ApiURLS = ServerFixture.DeadUrl() }.postAddSoftError(_fixture.TerminalId, "shop", "no server");
             Assert.Equal(before + 1, _fixture.Server.Errors.Count);
         }
 

@@ -3,6 +3,7 @@ using System.Collections.ObjectModel;
 using System.IO;
 using DalveVan.UI.Common;
 using DalveVan.UI.Common.Helpers;
+using DalveVan.UI.Common.User;
 using DalveVan.UI.Model;
 using Xunit;
 
@@ -48,6 +49,15 @@ namespace DalveVan.UI.Tests
             string notAudio = Path.Combine(_folder, "notes.mp3");
             File.WriteAllText(notAudio, "this is no audio");
             Assert.Null(AudioEngine.GetLocalItem(notAudio));
+        }
+
+        [Fact]
+        public void DownloadedSongsTagsAreFoundByTheFileNameOfItsAddress()
+        {
+            SettingsInfo.ItemsAppPara.DownLoadUrl = _folder;
+            ServerFixture.WriteWav(Path.Combine(_folder, "song.wav"), 3);
+            Assert.Equal(3, AudioEngine.GetTags("http://127.0.0.1/music/song.wav").duration);
+            Assert.Null(AudioEngine.GetTags("http://127.0.0.1/music.d/song"));
         }
 
         [Fact]

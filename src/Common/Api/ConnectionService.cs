@@ -66,6 +66,7 @@ namespace DalveVan.UI.Common.Api
             // millisecond and encoded as UTF-8. The other requests in this class are built the
             // same way.
             string signature = DalveVan.UI.Common.Utils.ConnectionBase.GetInstance().Post(ApiURLS + "/mobinf/planAction!getTerminalPlan.do?" + para.ToString(), System.Text.Encoding.UTF8.GetBytes(DateTime.Now.ToString("yyyyMMddHHmmssfff")));
+            if (signature == null) return;
             CurrentSongInfo currentSongInfo = DalveVan.UI.Common.Helpers.JsonHelper.FromJson<CurrentSongInfo>(signature);
             if (currentSongInfo.result == 0)
             {
@@ -83,6 +84,7 @@ namespace DalveVan.UI.Common.Api
 
             string signature =
                  DalveVan.UI.Common.Utils.ConnectionBase.GetInstance().Post(ApiURLS + "/mobinf/terminalAction!getPlanScheMusicList.do?" + para.ToString(), System.Text.Encoding.UTF8.GetBytes(DateTime.Now.ToString("yyyyMMddHHmmssfff")));
+            if (signature == null) return;
             CurrentSongInfo currentSongInfo = DalveVan.UI.Common.Helpers.JsonHelper.FromJson<CurrentSongInfo>(signature);
             if (currentSongInfo.result == 0)
             {
@@ -234,6 +236,7 @@ namespace DalveVan.UI.Common.Api
                 DalveVan.UI.Common.Utils.ConnectionBase.GetInstance().Post(ApiURLS + "mobinf/terminalMusicAction!getPushMusic.do?" + para.ToString(),
                 System.Text.Encoding.UTF8.GetBytes(DateTime.Now.ToString("yyyyMMddHHmmssfff")));
 
+            if (signature == null) return;
             getPushMusicListResult pushMusicListResult = DalveVan.UI.Common.Helpers.JsonHelper.FromJson<getPushMusicListResult>(signature);
             if (pushMusicListResult.result == 0)
             {
@@ -440,6 +443,7 @@ namespace DalveVan.UI.Common.Api
                     System.Text.Encoding.UTF8.GetBytes(DateTime.Now.ToString("yyyyMMddHHmmssfff")));
 
                
+                if (ret == null) return;
                 SoftErrorInfo planInfoResult = JsonHelper.FromJson<SoftErrorInfo>(ret);           
                 int result = planInfoResult.result;
         }
