@@ -26,7 +26,7 @@ namespace DalveVan.UI
 
             #region 单实例
             // 重新启动时（参数 restart）等待旧进程退出
-            bool isRestart = e.Args.Contains(WindowHelper.restracCommand);
+            bool isRestart = e.Args.Contains(WindowHelper.restartCommand);
             _mutex = new Mutex(false, ProductInformation.ApplicationGuid);
             bool isOwned;
             try

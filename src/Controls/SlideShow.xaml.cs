@@ -101,13 +101,13 @@ namespace DalveVan.UI.Controls
             {
                 ImageSlide.Source = bi;
 
-                double diference = this.ActualHeight - bi.Height * this.ActualWidth / bi.Width;
-                if (diference < 0)
+                double difference = this.ActualHeight - bi.Height * this.ActualWidth / bi.Width;
+                if (difference < 0)
                 {
                     ThicknessAnimation ta = new ThicknessAnimation();
                     ta.DecelerationRatio = 0.8;
                     ta.From = new Thickness(0);
-                    ta.To = new Thickness(0, 0, 0, diference);
+                    ta.To = new Thickness(0, 0, 0, difference);
                     ta.Duration = new Duration(_duration);
 
                     ImageSlide.BeginAnimation(FrameworkElement.MarginProperty, ta);

@@ -105,18 +105,18 @@ namespace DalveVan.UI.Model
             BassNet.Registration("registered.user@example.com", "YOUR_BASS_REGISTRATION_KEY");
             // The native library is loaded from a subfolder of the entry assembly's folder, chosen
             // by process bitness from app settings.
-            var pluginDir = Path.GetDirectoryName(Assembly.GetEntryAssembly().GetModules()[0].FullyQualifiedName);
+            var appDir = Path.GetDirectoryName(Assembly.GetEntryAssembly().GetModules()[0].FullyQualifiedName);
             var appKey = Un4seen.Bass.Utils.Is64Bit ? "Bass.LibraryPathX64" : "Bass.LibraryPathX86";
-            Bass.LoadMe(System.IO.Path.Combine(pluginDir, ConfigurationManager.AppSettings[appKey]));
+            Bass.LoadMe(System.IO.Path.Combine(appDir, ConfigurationManager.AppSettings[appKey]));
 
             // Plugins load only if the default device initialises at 44100 Hz; the plugins are
-            // in the same subfolder of pluginDir as the native library.
+            // in the same subfolder of appDir as the native library.
             if (Bass.BASS_Init(-1, 44100, BASSInit.BASS_DEFAULT, handle))
             {
                 //插件路径
-                string wmaPlugInPath = Path.Combine(pluginDir, ConfigurationManager.AppSettings[appKey], "basswma.dll");
+                string wmaPlugInPath = Path.Combine(appDir, ConfigurationManager.AppSettings[appKey], "basswma.dll");
                 _wmaPlugIn = Bass.BASS_PluginLoad(wmaPlugInPath);
-                string flacPlugInPath = Path.Combine(pluginDir, ConfigurationManager.AppSettings[appKey], "bassflac.dll");
+                string flacPlugInPath = Path.Combine(appDir, ConfigurationManager.AppSettings[appKey], "bassflac.dll");
                 _flacPlugIn = Bass.BASS_PluginLoad(flacPlugInPath);
             };
 
@@ -335,19 +335,19 @@ namespace DalveVan.UI.Model
             // folder. Example: "x/y/song.mp3" becomes DownLoadUrl\song.mp3.
             string savePath = SettingsInfo.ItemsAppPara.DownLoadUrl;
             string _title = "";
-            string _exeName = "";
+            string _extension = "";
             if (path.Contains("\\"))
             {
                 _title = path.Substring(path.LastIndexOf("\\") + 1, GetExtensionDotIndex(path) - path.LastIndexOf("\\") - 1);
-                _exeName = path.Substring(Math.Min(GetExtensionDotIndex(path) + 1, path.Length));
+                _extension = path.Substring(Math.Min(GetExtensionDotIndex(path) + 1, path.Length));
             }
             else
             {
                 _title = path.Substring(path.LastIndexOf("/") + 1, GetExtensionDotIndex(path) - path.LastIndexOf("/") - 1);
-                _exeName = path.Substring(Math.Min(GetExtensionDotIndex(path) + 1, path.Length));
+                _extension = path.Substring(Math.Min(GetExtensionDotIndex(path) + 1, path.Length));
             }
-            string _tempName = _exeName == "" ? _title : _title + "." + _exeName;
-            path = System.IO.Path.Combine(savePath, _tempName);
+            string _fileName = _extension == "" ? _title : _title + "." + _extension;
+            path = System.IO.Path.Combine(savePath, _fileName);
             return BassTags.BASS_TAG_GetFromFile(path);
         }
         /// <summary>
@@ -365,19 +365,19 @@ namespace DalveVan.UI.Model
                 savePath = Common.SystemConfig.SaveSongsPath;
             }
             string _title = "";
-            string _exeName = "";
+            string _extension = "";
             if (path.Contains("\\"))
             {
                 _title = path.Substring(path.LastIndexOf("\\") + 1, GetExtensionDotIndex(path) - path.LastIndexOf("\\") - 1);
-                _exeName = path.Substring(Math.Min(GetExtensionDotIndex(path) + 1, path.Length));
+                _extension = path.Substring(Math.Min(GetExtensionDotIndex(path) + 1, path.Length));
             }
             else
             {
                 _title = path.Substring(path.LastIndexOf("/") + 1, GetExtensionDotIndex(path) - path.LastIndexOf("/") - 1);
-                _exeName = path.Substring(Math.Min(GetExtensionDotIndex(path) + 1, path.Length));
+                _extension = path.Substring(Math.Min(GetExtensionDotIndex(path) + 1, path.Length));
             }
-            string _tempName = _exeName == "" ? _title : _title + "." + _exeName;
-            path = System.IO.Path.Combine(savePath, _tempName);
+            string _fileName = _extension == "" ? _title : _title + "." + _extension;
+            path = System.IO.Path.Combine(savePath, _fileName);
             TAG_INFO tagInfo = GetTags(path);
             PlayInfo info = new PlayInfo();
 
@@ -386,16 +386,16 @@ namespace DalveVan.UI.Model
             info.Title = MediaList.CurrentItem.Title;
             if (info.Title == string.Empty)
             {
-                string _titlexe = "";
+                string _fileTitle = "";
                 if (path.Contains("\\"))
                 {
-                    _titlexe = path.Substring(path.LastIndexOf("\\") + 1, GetExtensionDotIndex(path) - path.LastIndexOf("\\") - 1);
+                    _fileTitle = path.Substring(path.LastIndexOf("\\") + 1, GetExtensionDotIndex(path) - path.LastIndexOf("\\") - 1);
                 }
                 else
                 {
-                    _titlexe = path.Substring(path.LastIndexOf("/") + 1, GetExtensionDotIndex(path) - path.LastIndexOf("/") - 1);
+                    _fileTitle = path.Substring(path.LastIndexOf("/") + 1, GetExtensionDotIndex(path) - path.LastIndexOf("/") - 1);
                 }
-                info.Title = _titlexe;
+                info.Title = _fileTitle;
             }
             info.Artist = MediaList.CurrentItem.Artist;
             info.Album = MediaList.CurrentItem.Album;

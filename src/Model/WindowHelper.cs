@@ -9,7 +9,7 @@ namespace DalveVan.UI.Model
        /// <summary>
        /// 重新启动进程后关闭当前进程
        /// </summary>
-       public const string restracCommand = "restart";
+       public const string restartCommand = "restart";
 
        /// <summary>
        /// 返回上一页面并刷新
@@ -21,7 +21,7 @@ namespace DalveVan.UI.Model
 
            if (isRerun)
            {
-               Process.Start(assembly.Location, restracCommand);
+               Process.Start(assembly.Location, restartCommand);
            }
 
            if (Application.Current != null)

@@ -106,7 +106,7 @@ namespace DalveVan.UI.ViewModel
                     connection.SendVersionToServer();
                     if (connection.GetPlayListBuffer(Settings.Default.TerminalId) == null)
                     {
-                        SystemConfig.playingPos = connection.GetPlayingSondPosByJSON();
+                        SystemConfig.playingPos = connection.GetPlayingSongPosByJSON();
                         connection.GetPlayStatusFromJSON();
                         connection.GetSoundNameFromJSON();
                     }

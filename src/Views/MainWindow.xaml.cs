@@ -37,7 +37,7 @@ namespace DalveVan.UI.Views
         Boolean _normalPosition = true;
         Boolean _isSeeking;
         SolidColorBrush _background = new SolidColorBrush(Colors.Black);
-        ConnectionService _IConnectionService;
+        ConnectionService _connectionService;
         DalveVan.UI.Model.LastFM _lastFM;
         public System.Timers.Timer timer;
         AudioEngine _audioEngine;
@@ -48,7 +48,7 @@ namespace DalveVan.UI.Views
         private bool IsFileExist;
         private bool IsPlanChange;
         private long checkDownLoadNum;
-        private bool IsHandUpdte;
+        private bool IsHandUpdate;
         /// <summary>
         /// 本次添加文件夹是否已清空播放列表
         /// </summary>
@@ -66,7 +66,7 @@ namespace DalveVan.UI.Views
             this.Title = "店音管家";
             RegisterMessage();
             CheckIsLogin(_IsLogin);
-            txt_ConpnayInfo_Bottom.Text = txt_copyRight.Text = string.Format("© {0} 示例软件 示例软件工作室 版权所有", DateTime.Now.Year.ToString());
+            txt_CompanyInfo_Bottom.Text = txt_copyRight.Text = string.Format("© {0} 示例软件 示例软件工作室 版权所有", DateTime.Now.Year.ToString());
 
 
         }
@@ -117,7 +117,7 @@ namespace DalveVan.UI.Views
                         txt_updateMsg.Text = "";
                         txt_updateMsg.Visibility = Visibility.Hidden;
                     }
-                    IsHandUpdte = msgFlag;
+                    IsHandUpdate = msgFlag;
                 }));
 
             });
@@ -550,11 +550,11 @@ namespace DalveVan.UI.Views
                         songName = path.Substring(path.LastIndexOf("/") + 1, AudioEngine.GetExtensionDotIndex(path) - path.LastIndexOf("/") - 1);
                         extension = path.Substring(Math.Min(AudioEngine.GetExtensionDotIndex(path) + 1, path.Length));
                     }
-                    var hh = extension == "" ? songName : songName + "." + extension;
-                    var dd = System.IO.Path.Combine(saveSongsPath, hh);
-                    if (File.Exists(dd))
+                    var fileName = extension == "" ? songName : songName + "." + extension;
+                    var savedPath = System.IO.Path.Combine(saveSongsPath, fileName);
+                    if (File.Exists(savedPath))
                     {
-                        _audioEngine.Load(dd);
+                        _audioEngine.Load(savedPath);
                         LoadDataPart(path);
                         IsBusyLoading.IsBusy = false;
                     }
@@ -748,9 +748,9 @@ namespace DalveVan.UI.Views
         {
             try
             {
-                string[] subdirEntries = System.IO.Directory.GetFiles(dir);
+                string[] files = System.IO.Directory.GetFiles(dir);
                  
-                    if (subdirEntries.Count() >0 && !_isFolderListCleared)
+                    if (files.Count() >0 && !_isFolderListCleared)
                     {
                         _isFolderListCleared = true;
                         Application.Current.Dispatcher.BeginInvoke(new Action(() =>
@@ -761,9 +761,9 @@ namespace DalveVan.UI.Views
 
                     }
                 
-                for (int i = 0; i < subdirEntries.Length; i++)
+                for (int i = 0; i < files.Length; i++)
                 {
-                    string file = subdirEntries[i];
+                    string file = files[i];
                     var playitem = AudioEngine.GetLocalItem(file);
                     if (playitem != null)
                     {
@@ -793,9 +793,7 @@ namespace DalveVan.UI.Views
 
             try
             {
-                string[] subdirEntries = files;
-
-                if (subdirEntries.Count() > 0)
+                if (files.Count() > 0)
                 {
                     Application.Current.Dispatcher.BeginInvoke(new Action(() =>
                     {
@@ -804,9 +802,9 @@ namespace DalveVan.UI.Views
                             MediaList.Items.Clear();
                         }
                         SystemConfig.IsLocalData = true;
-                        for (int i = 0; i < subdirEntries.Length; i++)
+                        for (int i = 0; i < files.Length; i++)
                         {
-                            var file = subdirEntries[i];
+                            var file = files[i];
                             PlayItem playitem = AudioEngine.GetLocalItem(file);
                             if (playitem != null)
                             {
@@ -862,7 +860,7 @@ namespace DalveVan.UI.Views
                     SystemConfig.playingPos = MediaList.Items.IndexOf(MediaList.CurrentItem) + 1;
                     if (!SystemConfig.IsLocalData)
                     {//不是在插播本地播放
-                        ConnectionService.GetInstance().SendPlayingSondPos(Settings.Default.TerminalId, 0, 0);
+                        ConnectionService.GetInstance().SendPlayingSongPos(Settings.Default.TerminalId, 0, 0);
                     }
                 }
                 catch (Exception ex)
@@ -1052,15 +1050,15 @@ namespace DalveVan.UI.Views
 
         private void btnCheckUpdate_Click(object sender, RoutedEventArgs e)
         {
-            if (IsHandUpdte)
+            if (IsHandUpdate)
             {
 
 
                 var fileName = UniqueKeyCode.GetLastUpdateInfo("updateSoftwareFileName");
-                string updateSoftwarePatch = System.IO.Path.Combine(System.IO.Path.GetTempPath(), fileName);
-                if (File.Exists(updateSoftwarePatch))
+                string updateSoftwarePath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), fileName);
+                if (File.Exists(updateSoftwarePath))
                 {
-                    OpenFolderAndSelectFile(updateSoftwarePatch.ToString());
+                    OpenFolderAndSelectFile(updateSoftwarePath.ToString());
                     return;
                 }
             }
@@ -1096,16 +1094,16 @@ namespace DalveVan.UI.Views
                     {
                         foreach (var item in files)
                         {
-                            bool flager = item.Contains("DalveVan");
+                            bool isLeftover = item.Contains("DalveVan");
                             if (!string.IsNullOrEmpty(updateSoftwareFileName))
                             {
-                                flager = item.Contains(updateSoftwareFileName);
-                                if (flager)
+                                isLeftover = item.Contains(updateSoftwareFileName);
+                                if (isLeftover)
                                 {
-                                    flager = false;
+                                    isLeftover = false;
                                 }
                             }
-                            if (flager)
+                            if (isLeftover)
                             {
                                 File.Delete(item);
                             }

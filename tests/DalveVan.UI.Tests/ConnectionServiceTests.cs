@@ -77,13 +77,13 @@ namespace DalveVan.UI.Tests
             SystemConfig.NetInfo = 2;
             SystemConfig.DownInfo = 1;
 
-            Assert.True(_service.SendPlayingSondPos(_fixture.TerminalId, 0, 0));
+            Assert.True(_service.SendPlayingSongPos(_fixture.TerminalId, 0, 0));
             var terminal = _fixture.Server.GetTerminal(_fixture.TerminalId);
             Assert.Equal(new object[] { 4, "7", "2_1" }, new object[] { terminal.PlayingPos, terminal.Volume, terminal.WifiName });
-            Assert.Equal(4, _service.GetPlayingSondPos(_fixture.TerminalId));
+            Assert.Equal(4, _service.GetPlayingSongPos(_fixture.TerminalId));
 
-            Assert.False(_service.SendPlayingSondPos("", 0, 0));
-            Assert.Equal(0, _service.GetPlayingSondPos(""));
+            Assert.False(_service.SendPlayingSongPos("", 0, 0));
+            Assert.Equal(0, _service.GetPlayingSongPos(""));
 
             string terminalId = Settings.Default.TerminalId;
             Settings.Default.TerminalId = _fixture.TerminalId;
@@ -189,7 +189,7 @@ namespace DalveVan.UI.Tests
                 Assert.Equal(new[] { "7", "2026-12-01 08:00:00", "2026-12-01 07:00:00", "1" }, new[] {
                     SettingsInfo.ItemsAppPara.PlanId, SettingsInfo.ItemsAppPara.planTime,
                     SettingsInfo.ItemsAppPara.lastMusicUpdate, SettingsInfo.ItemsAppPara.pushStatus });
-                Assert.Equal(5, _service.GetPlayingSondPosByJSON());
+                Assert.Equal(5, _service.GetPlayingSongPosByJSON());
                 Assert.True(_service.GetSoundNameFromJSON());
                 Assert.Equal("http://127.0.0.1/music/a.wav", SettingsInfo.ItemsAppPara.CurrentPlayingList.info.musicList.Single().url);
                 Assert.Equal(new[] { "LoadDataCommand" }, _messages);
@@ -197,7 +197,7 @@ namespace DalveVan.UI.Tests
                 CommonTools.DeleteFilesAndFolders(CommonTools._dataFolder);
                 Assert.False(_service.GetJSON_RegeditID());
                 Assert.False(_service.GetSoundNameFromJSON());
-                Assert.Equal(0, _service.GetPlayingSondPosByJSON());
+                Assert.Equal(0, _service.GetPlayingSongPosByJSON());
             }
             finally
             {

@@ -65,9 +65,9 @@ namespace DalveVan.UI.Common.Api
             // Parameters go in the query string. The body is the current time, formatted to the
             // millisecond and encoded as UTF-8. The other requests in this class are built the
             // same way.
-            string signature = DalveVan.UI.Common.Utils.ConnectionBase.GetInstance().Post(ApiURLS + "/mobinf/planAction!getTerminalPlan.do?" + para.ToString(), System.Text.Encoding.UTF8.GetBytes(DateTime.Now.ToString("yyyyMMddHHmmssfff")));
-            if (signature == null) return;
-            CurrentSongInfo currentSongInfo = DalveVan.UI.Common.Helpers.JsonHelper.FromJson<CurrentSongInfo>(signature);
+            string ret = DalveVan.UI.Common.Utils.ConnectionBase.GetInstance().Post(ApiURLS + "/mobinf/planAction!getTerminalPlan.do?" + para.ToString(), System.Text.Encoding.UTF8.GetBytes(DateTime.Now.ToString("yyyyMMddHHmmssfff")));
+            if (ret == null) return;
+            CurrentSongInfo currentSongInfo = DalveVan.UI.Common.Helpers.JsonHelper.FromJson<CurrentSongInfo>(ret);
             if (currentSongInfo.result == 0)
             {
                 int playingPos = currentSongInfo.info.playingPos;
@@ -82,10 +82,10 @@ namespace DalveVan.UI.Common.Api
             Parameters para = new Parameters(false);
             para["planScheId"] = planScheId;
 
-            string signature =
+            string ret =
                  DalveVan.UI.Common.Utils.ConnectionBase.GetInstance().Post(ApiURLS + "/mobinf/terminalAction!getPlanScheMusicList.do?" + para.ToString(), System.Text.Encoding.UTF8.GetBytes(DateTime.Now.ToString("yyyyMMddHHmmssfff")));
-            if (signature == null) return;
-            CurrentSongInfo currentSongInfo = DalveVan.UI.Common.Helpers.JsonHelper.FromJson<CurrentSongInfo>(signature);
+            if (ret == null) return;
+            CurrentSongInfo currentSongInfo = DalveVan.UI.Common.Helpers.JsonHelper.FromJson<CurrentSongInfo>(ret);
             if (currentSongInfo.result == 0)
             {
                 int playingPos = currentSongInfo.info.playingPos;
@@ -94,7 +94,7 @@ namespace DalveVan.UI.Common.Api
         /***
          * 取得服务器设置播放位置
          */
-        public int GetPlayingSondPos(string szID)
+        public int GetPlayingSongPos(string szID)
         {
             // Only the empty string is rejected here. A null id goes on to the request.
             if (szID == "")
@@ -112,14 +112,14 @@ namespace DalveVan.UI.Common.Api
                 return 0; //表示json失败
             }
 
-            CurrentSongInfo planListInfoResult = JsonHelper.FromJson<CurrentSongInfo>(ret);
+            CurrentSongInfo currentSongInfo = JsonHelper.FromJson<CurrentSongInfo>(ret);
 
             // Any non-zero result also returns 0, so callers can't tell position 0 from a failed
             // lookup.
-            if (planListInfoResult.result == 0)
+            if (currentSongInfo.result == 0)
             {
                 //成功
-                return planListInfoResult.info.playingPos;
+                return currentSongInfo.info.playingPos;
             }
             else
             {
@@ -129,7 +129,7 @@ namespace DalveVan.UI.Common.Api
          /***
            * 发送心态播放位置
            */
-        public bool SendPlayingSondPos(string szID, int nPlayingSondPos, int nPlayingSeek)
+        public bool SendPlayingSongPos(string szID, int nPlayingSongPos, int nPlayingSeek)
         {
             if (szID == "")
                 return false;
@@ -232,12 +232,12 @@ namespace DalveVan.UI.Common.Api
             para["terminalId"] = szID;
             para["pushFlag"] = pushFlag;// "1";
 
-            string signature =
+            string ret =
                 DalveVan.UI.Common.Utils.ConnectionBase.GetInstance().Post(ApiURLS + "mobinf/terminalMusicAction!getPushMusic.do?" + para.ToString(),
                 System.Text.Encoding.UTF8.GetBytes(DateTime.Now.ToString("yyyyMMddHHmmssfff")));
 
-            if (signature == null) return;
-            getPushMusicListResult pushMusicListResult = DalveVan.UI.Common.Helpers.JsonHelper.FromJson<getPushMusicListResult>(signature);
+            if (ret == null) return;
+            getPushMusicListResult pushMusicListResult = DalveVan.UI.Common.Helpers.JsonHelper.FromJson<getPushMusicListResult>(ret);
             if (pushMusicListResult.result == 0)
             {
 
@@ -444,8 +444,8 @@ namespace DalveVan.UI.Common.Api
 
                
                 if (ret == null) return;
-                SoftErrorInfo planInfoResult = JsonHelper.FromJson<SoftErrorInfo>(ret);           
-                int result = planInfoResult.result;
+                SoftErrorInfo softErrorInfo = JsonHelper.FromJson<SoftErrorInfo>(ret);           
+                int result = softErrorInfo.result;
         }
 
         /**
@@ -461,7 +461,7 @@ namespace DalveVan.UI.Common.Api
             para["id"] = szID;
             para["softVersion"] = SystemConfig.GetVersion().Replace(".", "");
 
-            // 与 SendPlayingSondPos 相同：有应答即为 true
+            // 与 SendPlayingSongPos 相同：有应答即为 true
             return ConnectionBase.GetInstance().Post(ApiURLS + "mobinf/terminalAction!updateTerminal.do?" + para.ToString(),
                     System.Text.Encoding.UTF8.GetBytes(DateTime.Now.ToString("yyyyMMddHHmmssfff"))) != null;
         }
@@ -558,7 +558,7 @@ namespace DalveVan.UI.Common.Api
         /**
          * 读回保存的播放位置，没有时为0
          */
-        public int GetPlayingSondPosByJSON()
+        public int GetPlayingSongPosByJSON()
         {
             ApplicationParameter saved = CommonTools.ReadAppPara();
             int playingPos;

@@ -31,8 +31,8 @@ namespace DalveVan.UI.Common.Api
         /// <summary>
         /// Song position and seek go in one call, so the server receives both together.
         /// </summary>
-        bool SendPlayingSondPos(string szID, int nPlayingSondPos, int nPlayingSeek);
-        int GetPlayingSondPos(string szID);
+        bool SendPlayingSongPos(string szID, int nPlayingSongPos, int nPlayingSeek);
+        int GetPlayingSongPos(string szID);
         /// <summary>
         /// Mp3播放顺序重置请求
         /// </summary>
@@ -54,7 +54,7 @@ namespace DalveVan.UI.Common.Api
         /// </summary>
         bool GetSoundNameFromJSON();
         bool GetPlayStatusFromJSON();
-        int GetPlayingSondPosByJSON();
+        int GetPlayingSongPosByJSON();
         bool GetJSON_RegeditID();
         #endregion
     }

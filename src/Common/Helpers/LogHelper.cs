@@ -34,7 +34,7 @@ namespace DalveVan.UI.Common.Helpers
         /// <summary>
         /// 日志根目录（我的文档）
         /// </summary>
-        public string StrStartupPath
+        public string DocumentsPath
         {
             get
             {
@@ -51,7 +51,7 @@ namespace DalveVan.UI.Common.Helpers
             {
                 // The date is read on every access, so entries written after midnight go to that
                 // day's new file.
-                return StrStartupPath + "\\DalveVan\\Logs\\" + DateTime.Now.ToString("yyyyMMdd") + ".txt";
+                return DocumentsPath + "\\DalveVan\\Logs\\" + DateTime.Now.ToString("yyyyMMdd") + ".txt";
             }
         }
 
@@ -64,13 +64,13 @@ namespace DalveVan.UI.Common.Helpers
             // interrupts the caller.
             try
             {
-                string stro = StrStartupPath + "\\DalveVan\\Logs\\";
+                string logFolder = DocumentsPath + "\\DalveVan\\Logs\\";
 
                 // StreamWriter cannot create missing folders; CreateDirectory also builds any
                 // missing parents.
-                if (!Directory.Exists(stro))
+                if (!Directory.Exists(logFolder))
                 {
-                    Directory.CreateDirectory(stro);
+                    Directory.CreateDirectory(logFolder);
                 }
 
                 //实例化流对象
