@@ -31,7 +31,7 @@ namespace DalveVan.UI.Common
                             {
                                 bool result = InternetBase.CheckUrlIsEnable("http://www.symeren.example");
                                 System.Threading.Thread.Sleep(1000);
-                                if (result == true)
+                                if (result)
                                 {
                                     ConnectionService.GetInstance()
                                .postAddSoftError(Properties.Settings.Default.TerminalId,
@@ -66,11 +66,11 @@ namespace DalveVan.UI.Common
         {
             StringBuilder sb = new StringBuilder();
             sb.AppendLine("\r\n");
-            sb.AppendLine("异常版本:" + EmailServer.GetVersion() ?? "");
-            sb.AppendLine("异常时间:" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") ?? "");
-            sb.AppendLine("IP:" + IPAddress.GetLocalIP() ?? "");
-            sb.AppendLine("店铺名称:" + Properties.Settings.Default.ShopName ?? "");
-            sb.AppendLine("终端ID:" + Properties.Settings.Default.TerminalId ?? "");
+            sb.AppendLine("异常版本:" + EmailServer.GetVersion());
+            sb.AppendLine("异常时间:" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"));
+            sb.AppendLine("IP:" + IPAddress.GetLocalIP());
+            sb.AppendLine("店铺名称:" + Properties.Settings.Default.ShopName);
+            sb.AppendLine("终端ID:" + Properties.Settings.Default.TerminalId);
             sb.AppendLine("异常信息:" + msg);
 
             return sb.ToString();

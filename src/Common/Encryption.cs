@@ -39,7 +39,6 @@ namespace DalveVan.UI.Common
                             {
                                 sb.AppendFormat("{0:X2}", b);
                             }
-                            sb.ToString();
                             return sb.ToString();
                         }
                     }

@@ -422,7 +422,7 @@ namespace DalveVan.UI.Views
             openFile.Multiselect = false;
             if (openFile.ShowDialog() == true)
             {
-                AddFiles(openFile.FileNames.ToArray());
+                AddFiles(openFile.FileNames);
             }
         }
 
@@ -474,7 +474,7 @@ namespace DalveVan.UI.Views
 
         private void LoadEngines()
         {
-            _audioEngine = new AudioEngine(((IntPtr)new WindowInteropHelper(this).Handle));
+            _audioEngine = new AudioEngine(new WindowInteropHelper(this).Handle);
             _audioEngine.PositionChanged += AudioEngine_PositionChanged;
             _audioEngine.MediaEnded += AudioEngine_MediaEnded;
             _audioEngine.MediaStarted += AudioEngine_MediaStarted;
@@ -707,7 +707,7 @@ namespace DalveVan.UI.Views
         /// <returns>The changed <see cref="Color"/>.</returns>
         public Color ChangeColor(Color color)
         {
-            float x = (float)-0.21;
+            float x = -0.21f;
             float R = color.R;
             float G = color.G;
             float B = color.B;
@@ -1058,7 +1058,7 @@ namespace DalveVan.UI.Views
                 string updateSoftwarePath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), fileName);
                 if (File.Exists(updateSoftwarePath))
                 {
-                    OpenFolderAndSelectFile(updateSoftwarePath.ToString());
+                    OpenFolderAndSelectFile(updateSoftwarePath);
                     return;
                 }
             }

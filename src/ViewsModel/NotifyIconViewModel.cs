@@ -23,7 +23,7 @@ namespace DalveVan.UI.ViewsModel
                         try
                         {
                             //限制小窗口时才能执行最大化操作
-                            return mainWindow != null && mainWindow.WindowState == WindowState.Minimized ? true : false;
+                            return mainWindow != null && mainWindow.WindowState == WindowState.Minimized;
                         }
                         catch
                         {
@@ -62,7 +62,7 @@ namespace DalveVan.UI.ViewsModel
                     },CanExecuteFunc=()=> {
                         try
                         {
-                            return mainWindow != null && mainWindow.WindowState ==WindowState.Normal ? true : false;
+                            return mainWindow != null && mainWindow.WindowState ==WindowState.Normal;
                         }
                         catch
                         {

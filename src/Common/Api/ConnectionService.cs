@@ -65,9 +65,9 @@ namespace DalveVan.UI.Common.Api
             // Parameters go in the query string. The body is the current time, formatted to the
             // millisecond and encoded as UTF-8. The other requests in this class are built the
             // same way.
-            string ret = DalveVan.UI.Common.Utils.ConnectionBase.GetInstance().Post(ApiURLS + "/mobinf/planAction!getTerminalPlan.do?" + para.ToString(), System.Text.Encoding.UTF8.GetBytes(DateTime.Now.ToString("yyyyMMddHHmmssfff")));
+            string ret = ConnectionBase.GetInstance().Post(ApiURLS + "/mobinf/planAction!getTerminalPlan.do?" + para.ToString(), System.Text.Encoding.UTF8.GetBytes(DateTime.Now.ToString("yyyyMMddHHmmssfff")));
             if (ret == null) return;
-            CurrentSongInfo currentSongInfo = DalveVan.UI.Common.Helpers.JsonHelper.FromJson<CurrentSongInfo>(ret);
+            CurrentSongInfo currentSongInfo = JsonHelper.FromJson<CurrentSongInfo>(ret);
             if (currentSongInfo.result == 0)
             {
                 int playingPos = currentSongInfo.info.playingPos;
@@ -83,9 +83,9 @@ namespace DalveVan.UI.Common.Api
             para["planScheId"] = planScheId;
 
             string ret =
-                 DalveVan.UI.Common.Utils.ConnectionBase.GetInstance().Post(ApiURLS + "/mobinf/terminalAction!getPlanScheMusicList.do?" + para.ToString(), System.Text.Encoding.UTF8.GetBytes(DateTime.Now.ToString("yyyyMMddHHmmssfff")));
+                 ConnectionBase.GetInstance().Post(ApiURLS + "/mobinf/terminalAction!getPlanScheMusicList.do?" + para.ToString(), System.Text.Encoding.UTF8.GetBytes(DateTime.Now.ToString("yyyyMMddHHmmssfff")));
             if (ret == null) return;
-            CurrentSongInfo currentSongInfo = DalveVan.UI.Common.Helpers.JsonHelper.FromJson<CurrentSongInfo>(ret);
+            CurrentSongInfo currentSongInfo = JsonHelper.FromJson<CurrentSongInfo>(ret);
             if (currentSongInfo.result == 0)
             {
                 int playingPos = currentSongInfo.info.playingPos;
@@ -100,7 +100,7 @@ namespace DalveVan.UI.Common.Api
             if (szID == "")
                 return 0;
 
-            Parameters para = new DalveVan.UI.Common.Utils.Parameters(false);
+            Parameters para = new Parameters(false);
             para["id"] = szID;
 
             string ret = ConnectionBase.GetInstance().Post(ApiURLS + "mobinf/terminalAction!getMaxPlayingPos.do?" + para.ToString(),
@@ -138,7 +138,7 @@ namespace DalveVan.UI.Common.Api
             Parameters para = new Parameters(false);
             para["id"] = szID;
             para["playingPos"] = SystemConfig.playingPos.ToString();
-            double dvolume = (double)SystemConfig.Volume;
+            double dvolume = SystemConfig.Volume;
             // The volume is scaled to a 0–15 style integer and truncated, not rounded. For
             // example, Volume 0.5 gives 7.5, which is sent as "7", and Volume 1 gives "15".
             dvolume = double.Parse(dvolume.ToString()) * 15;
@@ -166,7 +166,7 @@ namespace DalveVan.UI.Common.Api
          * 取得播放表
          */
 
-        public DalveVan.UI.Common.Music.getPlanMusicListResult GetPlayListBuffer(string szID)
+        public getPlanMusicListResult GetPlayListBuffer(string szID)
         {
             try
             {
@@ -174,24 +174,23 @@ namespace DalveVan.UI.Common.Api
                     return null;
 
                 int CurrentOrder = 1;
-                Parameters para = new DalveVan.UI.Common.Utils.Parameters(false);
+                Parameters para = new Parameters(false);
                 para["id"] = szID;
                 //intCurrentOrder default 1
                 para["pageNo"] = CurrentOrder.ToString();
                 // Only page 1 is requested, so at most 300 songs are loaded.
                 para["pageSize"] = "300";
-                string ret = DalveVan.UI.Common.Utils.ConnectionBase.GetInstance().Post(ApiURLS + "mobinf/terminalAction!getPlanMusicList.do?" + para.ToString(),
+                string ret = ConnectionBase.GetInstance().Post(ApiURLS + "mobinf/terminalAction!getPlanMusicList.do?" + para.ToString(),
                      System.Text.Encoding.UTF8.GetBytes(DateTime.Now.ToString("yyyyMMddHHmmssfff")));
 
                 if (ret == null)
                     return null;
 
-                DalveVan.UI.Common.Music.getPlanMusicListResult planMusicListResult =
-                       DalveVan.UI.Common.Helpers.JsonHelper.FromJson<getPlanMusicListResult>(ret);
+                getPlanMusicListResult planMusicListResult =
+                       JsonHelper.FromJson<getPlanMusicListResult>(ret);
 
                 if (planMusicListResult.result == 0)
                 {
-                    SettingsInfo.ItemsAppPara.CurrentPlayingList = null;
                     SettingsInfo.ItemsAppPara.CurrentPlayingList = planMusicListResult;
                     // An empty position or seek becomes 0. Any other non-numeric text, or a null
                     // info, throws and is handled by the catch below, which returns null.
@@ -233,11 +232,11 @@ namespace DalveVan.UI.Common.Api
             para["pushFlag"] = pushFlag;// "1";
 
             string ret =
-                DalveVan.UI.Common.Utils.ConnectionBase.GetInstance().Post(ApiURLS + "mobinf/terminalMusicAction!getPushMusic.do?" + para.ToString(),
+                ConnectionBase.GetInstance().Post(ApiURLS + "mobinf/terminalMusicAction!getPushMusic.do?" + para.ToString(),
                 System.Text.Encoding.UTF8.GetBytes(DateTime.Now.ToString("yyyyMMddHHmmssfff")));
 
             if (ret == null) return;
-            getPushMusicListResult pushMusicListResult = DalveVan.UI.Common.Helpers.JsonHelper.FromJson<getPushMusicListResult>(ret);
+            getPushMusicListResult pushMusicListResult = JsonHelper.FromJson<getPushMusicListResult>(ret);
             if (pushMusicListResult.result == 0)
             {
 
@@ -249,24 +248,24 @@ namespace DalveVan.UI.Common.Api
         /**
           * 取得播放状态
          */
-        public DalveVan.UI.Common.Player.PlanListInfoResult GetPlayStatus(string szID)
+        public PlanListInfoResult GetPlayStatus(string szID)
         {
             if (szID == "")
                 return null;
 
-            DalveVan.UI.Common.Utils.Parameters para = new DalveVan.UI.Common.Utils.Parameters(false);
+            Parameters para = new Parameters(false);
             para["id"] = szID;
             para["playingSong"] = SettingsInfo.ItemsAppPara.currentSongIndex;
 
             // An empty seek is sent as "0".
             para["playSeek"] = SettingsInfo.ItemsAppPara.playSeek == "" ? "0" : SettingsInfo.ItemsAppPara.playSeek;
 
-            string ret = DalveVan.UI.Common.Utils.ConnectionBase.GetInstance().Post(ApiURLS + "/mobinf/terminalAction!getTerminalStatus.do?" + para.ToString(),
+            string ret = ConnectionBase.GetInstance().Post(ApiURLS + "/mobinf/terminalAction!getTerminalStatus.do?" + para.ToString(),
                    System.Text.Encoding.UTF8.GetBytes(DateTime.Now.ToString("yyyyMMddHHmmssfff")));
 
             if (ret == null) return null;
 
-            PlanListInfoResult planListInfoResult = DalveVan.UI.Common.Helpers.JsonHelper.FromJson<PlanListInfoResult>(ret); 
+            PlanListInfoResult planListInfoResult = JsonHelper.FromJson<PlanListInfoResult>(ret); 
 
             if (planListInfoResult.result == 0)
             {
