@@ -1,5 +1,6 @@
 using DalveVan.UI.Common;
 using DalveVan.UI.Common.Api;
+using DalveVan.UI.Common.Enums;
 using DalveVan.UI.Common.User;
 using DalveVan.UI.Common.Utils;
 using GalaSoft.MvvmLight;
@@ -167,7 +168,7 @@ namespace DalveVan.UI.ViewsModel
                                          // Result codes: 0 success, 3 account in arrears but still
                                          // logged in, 1 bad account, 2 bad password, -2 service
                                          // unreachable; any other value is a generic error.
-                                         case 0:
+                                         case (int)eRegeditErrorType.Success:
                                              loginHandle(p, UUID, "");
                                              SystemConfig.IsLogin = true;
                                              // The first successful UUID is kept as UserGUID and
@@ -181,7 +182,7 @@ namespace DalveVan.UI.ViewsModel
                                              break;
                                          // Code 3 takes the same path as success after the
                                          // warning, so the client still logs in.
-                                         case 3:
+                                         case (int)eRegeditErrorType.AccountArrears:
                                              MessageBox.Show("账号欠费！");
                                              loginHandle(p, UUID, "");
                                              if (string.IsNullOrEmpty(Properties.Settings.Default.UserGUID))
@@ -193,17 +194,17 @@ namespace DalveVan.UI.ViewsModel
                                              break;
                                          // Every failure branch clears the busy flag and the
                                          // entered code so the user must type it again.
-                                         case 1:
+                                         case (int)eRegeditErrorType.ErrorName:
                                              MessageBox.Show("账号错误！");
                                              IsBusy = false;
                                              ActiveCode = string.Empty;
                                              break;
-                                         case 2:
+                                         case (int)eRegeditErrorType.PasswordError:
                                              MessageBox.Show("密码错误！");
                                              IsBusy = false;
                                              ActiveCode = string.Empty;
                                              break;
-                                         case -2:
+                                         case (int)eRegeditErrorType.internetError:
                                              MessageBox.Show("连接登录服务异常，请稍后再登录！");
                                              IsBusy = false;
                                              ActiveCode = string.Empty;

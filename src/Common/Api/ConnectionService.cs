@@ -8,6 +8,7 @@ using DalveVan.UI.Common.Player;
 using DalveVan.UI.Common.Music;
 using DalveVan.UI.Common.Utils;
 using DalveVan.UI.Common.Helpers;
+using DalveVan.UI.Common.Enums;
 using DalveVan.UI.Common.User;
 using DalveVan.UI.Properties;
 using GalaSoft.MvvmLight.Messaging;
@@ -337,7 +338,7 @@ namespace DalveVan.UI.Common.Api
         public int RegeditPlayShop(string szIP, string szMac, string szShopName, string szActivationCode)
         {
             if (szActivationCode == "")
-                return -2;
+                return (int)eRegeditErrorType.internetError;
 
             Parameters para = new Parameters(false);
 
@@ -351,11 +352,11 @@ namespace DalveVan.UI.Common.Api
             string ret = ConnectionBase.GetInstance().Post(ApiURLS + "mobinf/terminalAction!addTerminal.do?" + para.ToString(),
                     System.Text.Encoding.UTF8.GetBytes(DateTime.Now.ToString("yyyyMMddHHmmssfff")));
 
-            if (ret == null) return -2;
+            if (ret == null) return (int)eRegeditErrorType.internetError;
 
             LoginResult loginResult = JsonHelper.FromJson<LoginResult>(ret);
 
-            if (loginResult.result == 0)
+            if (loginResult.result == (int)eRegeditErrorType.Success)
             {
                 //添加播放终端成功后取得终端状态.预防终端号变更时，取得播放状态失败
                
