@@ -71,7 +71,7 @@ namespace DalveVan.UI.Common
         }
 
         /// <summary>
-        /// 是否需要退出后台程序
+        /// 是否正在播放插播的本地歌曲
         /// </summary>
         public static bool IsLocalData = false;
 

@@ -38,7 +38,7 @@ namespace DalveVan.UI.Views
         Boolean _isSeeking;
         SolidColorBrush _background = new SolidColorBrush(Colors.Black);
         ConnectionService _connectionService;
-        DalveVan.UI.Model.LastFM _lastFM;
+        LastFM _lastFM;
         public System.Timers.Timer timer;
         AudioEngine _audioEngine;
         private bool IsConnected = true;
